@@ -1,0 +1,10 @@
+namespace PCLib
+{
+    public interface ISyncFile
+    {
+        string SourceFileName { get; set; }
+        string DestinationFileName { get; set; }
+
+
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PresentationChanger
+{
+    public partial class fTimer : Form
+    {
+        DateTime dt = default(DateTime);
+
+        public fTimer(PCLib.TimerOptions opts)
+        {
+            InitializeComponent();
+
+            string[] parts = opts.Value.Split(':');
+            int mins;
+            int secs;
+            Int32.TryParse(parts[0], out mins);
+            Int32.TryParse(parts[1], out secs);
+            dt = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, mins, secs);
+            timer1.Enabled = true;
+            lblTimer.Text = opts.Value;
+
+            this.lblTimer.ForeColor = opts.ForeColor;
+            this.BackColor = opts.BackColor;
+
+            FontStyle fs = FontStyle.Regular;
+            if (opts.Font.Bold) fs = FontStyle.Bold;
+            if (opts.Font.Italic) fs = fs | FontStyle.Italic;
+            if (opts.Font.Underline) fs = fs | FontStyle.Underline;
+            lblTimer.Font = new Font(opts.Font.FontFamily, (float)opts.Font.FontSize, fs);
+            this.Opacity = opts.Opacity;
+            Size opSize = new Size((int)(this.CreateGraphics().MeasureString("00:00", lblTimer.Font).Width + 14), lblTimer.Font.Height + 20);
+            this.Size = opSize; 
+
+
+            
+        }
+
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            dt = dt.Subtract(new TimeSpan(0,0,1));
+            lblTimer.Text = dt.ToString("mm:ss");
+
+            if (lblTimer.Text == "00:00")
+            {
+                timer1.Enabled = false;
+            };
+
+            if (!timer1.Enabled)
+            {
+                lblTimer.BackColor = Color.Red;
+                this.Opacity = 0.8;
+            }
+        }
+    }
+}

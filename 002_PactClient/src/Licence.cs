@@ -48,11 +48,11 @@ namespace PactClient
                 else
                     lc.IsExpired = lc.LicenceExpiration.HasValue && lc.LicenceExpiration.Value < DateTime.Now;
 
+                lc.UserKey = tbl["UserKey"].ToString();
                 KeyGenerator kg = new KeyGenerator();
                 string userKeyMain = kg.CreateGenericKey(kg.DiskSerialNumber(), Environment.MachineName);
                 lc.IsValid = !lc.IsExpired && lc.UserKey == userKeyMain;
                 lc.Limitation = byte.Parse(tbl["Limitation"].ToString());
-                lc.UserKey = tbl["UserKey"].ToString();
             }
             return lc;
         }

@@ -1,14 +1,38 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using PactClient;
 using Xunit;
 
 namespace Tests
 {
-    public class PactClientTests : IDisposable
+    /// <summary>
+    /// Starts the licence server's stand-in and points the client at it. Mono's settings provider reads
+    /// only the entry assembly's config, which the test host has none of, so the setting that a calling
+    /// program's App.config gives is set here.
+    /// </summary>
+    public class LicenceServerFixture : IDisposable
+    {
+        private readonly Stubs.LicenceServer server = new Stubs.LicenceServer(Stubs.LicenceServer.DefaultPrefix);
+
+        public LicenceServerFixture()
+        {
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Licence).Assembly
+                .GetType("PactClient.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["PactClient_PLSvc_ProductLicenceSvc"] = Stubs.LicenceServer.DefaultPrefix + "ProductLicenceSvc.asmx";
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+    }
+
+    public class PactClientTests : IDisposable, IClassFixture<LicenceServerFixture>
     {
         public PactClientTests()
         {
@@ -104,6 +128,75 @@ namespace Tests
                 Assert.Contains("21", values);
                 Assert.Equal("Informacije o licenci", f.Text);
             }
+        }
+
+        [Fact]
+        public void OnlineCheckRefusesUnknownKeyAndActivationLeavesFile()
+        {
+            Licence lic = Licence.Load();
+            byte[] stored = File.ReadAllBytes(Licence.LicencePath);
+            LicenceException ex = Assert.Throws<LicenceException>(() => Licence.CheckLicence(ref lic));
+            Assert.Equal("Aktivacijski ključ je neispravan!", ex.Message);
+            Assert.False(lic.ActivateLicence());
+            Assert.Equal(stored, File.ReadAllBytes(Licence.LicencePath));
+        }
+
+        /// <summary>Shows the dialog through Utility and runs the script on it inside its modal loop.</summary>
+        private static Licence DriveDialog(Licence lic, Action<Form, Label> script)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (Timer t = new Timer { Interval = 50 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    Form f = Application.OpenForms.OfType<fActivation>().SingleOrDefault();
+                    if (f == null) return;
+                    t.Stop();
+                    try { script(f, Ui.Find<Label>(f, "lblInfo")); }
+                    catch (Exception ex) { failure = ExceptionDispatchInfo.Capture(ex); }
+                    f.Close();
+                };
+                t.Start();
+                lic = Utility.ShowActivationDialog(ref lic);
+            }
+            if (failure != null) failure.Throw();
+            return lic;
+        }
+
+        [Fact]
+        public void ActivationDialogRefusesKeysAndTogglesOptions()
+        {
+            Licence lic = DriveDialog(Licence.Load(), (f, info) =>
+            {
+                Assert.Equal("Program nije registriran! Preostalo je 21 dana probnog korištenja", info.Text);
+                TextBox key = Ui.Find<TextBox>(f, "txtKey");
+                Button ok = Ui.Find<Button>(f, "btnOK");
+                key.Text = "ABCDE-FGHIJ-KLMNO-PQRST";
+                ok.PerformClick();
+                Ui.WaitFor(() => info.Text == "Aktivacijski ključ je neispravno upisan!", "the length check");
+                key.Text = "abcde-fghij-klmno pqrst-uvwxy";
+                ok.PerformClick();
+                Ui.WaitFor(() => info.Text == "Aktivacijski ključ je neispravan, kontaktirajte nabavljača!", "the server's refusal");
+
+                Panel options = Ui.Find<Panel>(f, "pnlOpt");
+                CheckBox toggle = Ui.Find<CheckBox>(f, "chkOpt");
+                int height = f.Height;
+                Assert.False(options.Visible);
+                toggle.Checked = true;
+                Assert.True(options.Visible);
+                Assert.Equal(height + options.Height, f.Height);
+                toggle.Checked = false;
+                Assert.False(options.Visible);
+                Assert.Equal(height, f.Height);
+            });
+            Assert.Equal("ABCDEFGHIJKLMNOPQRSTUVWXY", lic.ActivationKey);
+        }
+
+        [Fact]
+        public void ActivationDialogWithoutLicenceAsksForActivation()
+        {
+            DriveDialog(null, (f, info) =>
+                Assert.Equal("Licenca je oštećena ili neispravna! Aktivirajte proizvod.", info.Text));
         }
     }
 }

@@ -198,5 +198,11 @@ namespace Tests
             DriveDialog(null, (f, info) =>
                 Assert.Equal("Licenca je oštećena ili neispravna! Aktivirajte proizvod.", info.Text));
         }
+
+        [Fact]
+        public void ConnectionCheckIsFalseWithoutInternet()
+        {
+            Assert.False(Utility.ConnectionExists());
+        }
     }
 }

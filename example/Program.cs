@@ -24,6 +24,11 @@ namespace Example
             }
 
             PresentationProject project = PresentationProject.Load(args[0]);
+            if (project == null)
+            {
+                Console.WriteLine("Projekt nije pronađen: " + args[0]);
+                return 1;
+            }
             project.Items[0].StartPresentation();
             Form overlay = Application.OpenForms.OfType<PresentationChanger.fTimer>().SingleOrDefault();
             if (overlay != null)

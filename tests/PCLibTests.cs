@@ -59,6 +59,11 @@ namespace Tests
 
             item.TimerOptions.Opacity = 0.9;
             Assert.True(loaded.IsDirty);
+
+            Assert.Null(PresentationProject.Load(Path.Combine(dir, "missing.xml")));
+            File.WriteAllText(fn, "<PresentationProject><Items><PresentationItem>");
+            Assert.Throws<InvalidOperationException>(() => PresentationProject.Load(fn));
+            Assert.True(File.Exists(fn));
         }
 
         [Fact]
@@ -69,6 +74,7 @@ namespace Tests
             Assert.Null(item.PresentationFile);
             item.Files.Add(new PresentationItemFile("Talk.PPS"));
             Assert.Equal("Talk.PPS", item.PresentationFile.DestinationFileName);
+            Assert.NotNull(new PresentationItem("Show.ppsx", project).PresentationFile);
 
             item.FolderName = "009";
             project.Items.Add(item);
@@ -162,6 +168,12 @@ namespace Tests
                 DateTime wait = DateTime.Now.AddSeconds(1.5);
                 Ui.WaitFor(() => DateTime.Now > wait, "another second");
                 Assert.Equal("00:00", label.Text);
+            }
+            using (fTimer overlay = new fTimer(new TimerOptions { Value = "75" }))
+            {
+                overlay.Show();
+                Label label = Ui.Find<Label>(overlay, "lblTimer");
+                Ui.WaitFor(() => label.Text == "74:59", "74:59");
             }
         }
     }

@@ -60,7 +60,11 @@ namespace PCLib
         public Color TitleVisitedColor
         {
             get { return titleVisitedColor; }
-            set { titleVisitedColor = value; }
+            set
+            {
+                titleVisitedColor = value;
+                IsDirty = true;
+            }
         }
 
         [XmlIgnore]

@@ -234,7 +234,7 @@ namespace PCLib
                         //close the file.
                         f.Close();
                         f.Dispose();
-                        File.Delete(fn); //Delete the file.
+                        throw; //Pass it on; the file stays.
                     }
                     finally
                     {                        
@@ -242,7 +242,7 @@ namespace PCLib
                         f.Dispose();
                     }
                 }
-                p.IsDirty = false; //We are loading.  Should not be dirty.
+                if (p != null) p.IsDirty = false; //We are loading.  Should not be dirty.
                 return p;
             }
             catch (Exception ex)
@@ -438,8 +438,9 @@ namespace PCLib
                 fTim = new PresentationChanger.fTimer(TimerOptions);
 
                 using (Font f = new Font(TimerOptions.Font.FontFamily, (float)TimerOptions.Font.FontSize))
+                using (Graphics g = fTim.CreateGraphics())
                 {
-                    Size opSize = new Size((int)(fTim.CreateGraphics().MeasureString("00:00", f).Width + 14), f.Height + 20);
+                    Size opSize = new Size((int)(g.MeasureString("00:00", f).Width + 14), f.Height + 20);
 
                     Point p2;
                     switch (TimerOptions.TimerPosition)
@@ -578,7 +579,7 @@ namespace PCLib
                     case ".pptx":
                     case ".pptm":
                     case ".pps":
-                    case ".ppts":
+                    case ".ppsx":
                         return true;
 
                     default:

@@ -65,7 +65,11 @@ namespace PCLib
         public Color ForeColor
         {
             get { return foreColor; }
-            set { foreColor = value; }
+            set
+            {
+                foreColor = value;
+                IsDirty = true;
+            }
         }
 
         [XmlElement("ForeColor")]

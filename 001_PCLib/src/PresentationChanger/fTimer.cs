@@ -16,8 +16,8 @@ namespace PresentationChanger
             int mins;
             int secs;
             Int32.TryParse(parts[0], out mins);
-            Int32.TryParse(parts[1], out secs);
-            dt = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, mins, secs);
+            Int32.TryParse(parts.Length > 1 ? parts[1] : "0", out secs);
+            dt = default(DateTime).AddMinutes(mins).AddSeconds(secs);
             timer1.Enabled = true;
             lblTimer.Text = opts.Value;
 
@@ -30,7 +30,9 @@ namespace PresentationChanger
             if (opts.Font.Underline) fs = fs | FontStyle.Underline;
             lblTimer.Font = new Font(opts.Font.FontFamily, (float)opts.Font.FontSize, fs);
             this.Opacity = opts.Opacity;
-            Size opSize = new Size((int)(this.CreateGraphics().MeasureString("00:00", lblTimer.Font).Width + 14), lblTimer.Font.Height + 20);
+            Size opSize;
+            using (Graphics g = this.CreateGraphics())
+                opSize = new Size((int)(g.MeasureString("00:00", lblTimer.Font).Width + 14), lblTimer.Font.Height + 20);
             this.Size = opSize; 
 
 
@@ -40,7 +42,7 @@ namespace PresentationChanger
         private void timer1_Tick(object sender, EventArgs e)
         {
             dt = dt.Subtract(new TimeSpan(0,0,1));
-            lblTimer.Text = dt.ToString("mm:ss");
+            lblTimer.Text = ((int)(dt - default(DateTime)).TotalMinutes).ToString("00") + dt.ToString(":ss");
 
             if (lblTimer.Text == "00:00")
             {

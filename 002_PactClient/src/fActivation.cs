@@ -433,12 +433,12 @@ namespace PactClient
             
             try
             {
-                // The key is written to the licence before local validation, so a rejected key
+                // The key is written to the licence before the server is asked, so a rejected key
                 // still stays on lic.
                 lic.ActivationKey = ActivationKey;
 
-                // ActivateLicence decides locally whether the key is accepted. Only then is the
-                // licence checked online by CheckLicence.
+                // ActivateLicence asks the licence server whether the key is accepted. Only then is
+                // the licence checked by CheckLicence.
                 if (lic.ActivateLicence())
                 {
                     #region online licence activation

@@ -386,9 +386,7 @@ namespace PCLib
                 var query = from f in Files
                             where f.IsPresentation == true
                             select f;
-                var ret = query.SingleOrDefault();
-
-                return ret;
+                return query.SingleOrDefault();
             }
         }
 

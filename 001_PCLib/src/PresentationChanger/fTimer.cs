@@ -30,10 +30,8 @@ namespace PresentationChanger
             if (opts.Font.Underline) fs = fs | FontStyle.Underline;
             lblTimer.Font = new Font(opts.Font.FontFamily, (float)opts.Font.FontSize, fs);
             this.Opacity = opts.Opacity;
-            Size opSize;
             using (Graphics g = this.CreateGraphics())
-                opSize = new Size((int)(g.MeasureString("00:00", lblTimer.Font).Width + 14), lblTimer.Font.Height + 20);
-            this.Size = opSize; 
+                this.Size = new Size((int)(g.MeasureString("00:00", lblTimer.Font).Width + 14), lblTimer.Font.Height + 20);
 
 
             
